@@ -1,0 +1,33 @@
+using DranoRen.Models;
+
+namespace DranoRen.Services;
+
+/// <summary>
+/// Service for the app's theme and themed images.
+/// </summary>
+public interface IThemeService
+{
+    ImageSource AppBarImage { get; }
+
+    ImageSource NfcCardImage { get; }
+
+    ImageSource AuthCardImage { get; }
+
+    ImageSource SplashImage { get; }
+
+    MaintenanceConfiguration MaintenanceConfig { get; }
+
+    /// <summary>
+    /// Loads the stored theme so it can be applied before fresh configuration arrives.
+    /// </summary>
+    void LoadPersistedTheme();
+
+    void ApplyStatusBarColor();
+
+    void UpdateTheme();
+
+    /// <summary>
+    /// Presumably applies the theme even when nothing has changed.
+    /// </summary>
+    void ForceUpdateTheme();
+}
