@@ -4,6 +4,7 @@ using DranoRen.Messages;
 using DranoRen.Services;
 using DranoRen.Services.PaymentApiConnector.Responses;
 using CommunityToolkit.Mvvm.Messaging;
+using PaymentApiConnector = DranoRen.Services.PaymentApiConnector;
 
 namespace DranoRen.Configuration;
 

@@ -2,15 +2,12 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 
 using DranoRen.Configuration;
-using DranoRen.Platforms.Android.Utils;
 using DranoRen.Platforms.Android.Services;
-using DranoRen.Platforms.Android.Services.CardReader;
 using DranoRen.Platforms.Android.Services.BluetoothService;
 using DranoRen.Platforms.Android.Services.PrintService;
 using DranoRen.Services.CardReader;
 using DranoRen.Services.BluetoothService;
 using DranoRen.Services.PrintService;
-using DranoRen.Platforms.Android.Services.BackgroundTaskService;
 
 namespace DranoRen.Services;
 

@@ -1,8 +1,3 @@
-using CommunityToolkit.Maui.Extensions;
-using CommunityToolkit.Maui.Views;
-using DranoRen.Shared.DTO;
-using DranoRen.Views.Dialogs;
-
 namespace DranoRen.Services.DialogService;
 
 /// <summary>
