@@ -263,14 +263,14 @@ public class MidariaCardReaderService : Java.Lang.Object, ICardReaderService, IS
                 {
                     ReadData = new ReqCrdReadData
                     {
-                        CrdTypes = (uint)byte.MaxValue, // All card types
+                        CrdTypes = byte.MaxValue, // All card types
                         Timeout = 1 // 1 second polling interval
                     }
                 };
 
                 var response = SendToCardReaderService(readRequest);
 
-                if (response != null && response.ResultCode == EPinPadResultCode.OkCommandSucceeded)
+                if (response != null && response.ResultCode == EPinPadResultCode.CommandOk)
                 {
                     // Successfully read card data
                     if (response.ReadData?.CrdData != null)
@@ -305,7 +305,7 @@ public class MidariaCardReaderService : Java.Lang.Object, ICardReaderService, IS
                 }
 
                 // Card read error - could be no card present or hardware error
-                if (response == null || response.ResultCode != EPinPadResultCode.OkCommandSucceeded)
+                if (response == null || response.ResultCode != EPinPadResultCode.CommandOk)
                 {
                     // AbortTimeout only means no card was presented in the 1 second window, so it
                     // is not logged.
