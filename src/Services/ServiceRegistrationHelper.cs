@@ -25,6 +25,13 @@ public static class ServiceRegistrationHelper
     /// </summary>
     public static IServiceCollection AddCardReaderServices(this IServiceCollection services)
     {
+        if (USE_NFC_MOCK)
+        {
+            services.AddSingleton<ICardReaderService, MockCardReaderService>();
+            services.AddSingleton<ICardReaderOrchestrator, CardReaderOrchestrator>();
+            return services;
+        }
+
         // Register both services
         services.AddSingleton<AndroidNfcCardReaderService>();
         services.AddSingleton<MidariaCardReaderService>();
