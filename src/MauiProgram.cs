@@ -49,7 +49,7 @@ public static class MauiProgram
         {
             // BaseAddress ends with a slash so that relative blob paths are appended to it rather
             // than replacing its last segment.
-            client.BaseAddress = new Uri("https://blobstore.example/");
+            client.BaseAddress = new Uri(Environment.GetEnvironmentVariable("DRANOREN_BLOB_URL") ?? "https://blobstore.example/");
             // Thirty seconds per request on this named client only; the default client registered
             // above keeps HttpClient's own timeout.
             client.Timeout = TimeSpan.FromSeconds(30);
