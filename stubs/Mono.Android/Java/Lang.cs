@@ -1,4 +1,4 @@
-// Stand-in for the Java.Lang binding of Mono.Android (java.lang.Object and Runnable).
+// Stand-in for the Java.Lang binding of Mono.Android (java.lang.Object, Runnable, IllegalArgumentException).
 namespace Java.Lang;
 
 /// <summary>Base of every bound Java object; here only the managed dispose pattern remains.</summary>
@@ -17,3 +17,17 @@ public class Object : IDisposable
 
     protected virtual void Dispose(bool disposing) { }
 }
+
+public interface IRunnable
+{
+    void Run();
+}
+
+/// <summary>A Runnable that runs a managed delegate.</summary>
+public sealed class Runnable(Action handler) : Object, IRunnable
+{
+    public void Run() => handler();
+}
+
+/// <summary>What Android throws for an argument it refuses, e.g. an unknown component.</summary>
+public class IllegalArgumentException(string message) : System.Exception(message);
