@@ -60,6 +60,18 @@ public partial class ReceiptsPageViewModel : ViewModelBase
     /// </summary>
     [ObservableProperty]
     private bool _isAtEndOfList;
+
+    /// <summary>
+    /// Holds a value indicating whether the user has scrolled down the list; a page appearing then
+    /// does not reload it under them.
+    /// </summary>
+    [ObservableProperty]
+    private bool _isUserScrolling;
+
+    // Written out because the generator would strip the "On" from a method named OnUserScrollDown.
+    public IRelayCommand OnUserScrollDownCommand => new RelayCommand(() => IsUserScrolling = true);
+
+    public IRelayCommand OnUserScrollUpCommand => new RelayCommand(() => IsUserScrolling = false);
     
     /// <summary>
     /// Holds the current page number.
