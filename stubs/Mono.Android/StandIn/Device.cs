@@ -13,6 +13,7 @@ public static class Device
     static readonly List<(string Name, string Address)> s_printers = new();
     static readonly List<InstalledService> s_services = new();
     static readonly Dictionary<IServiceConnection, InstalledService> s_connections = new();
+    static readonly object s_fileLock = new();
 
     /// <summary>Folder for printed files, the Android id and the package manager's saved settings.</summary>
     public static string DataDir { get; set; } = Path.Combine(Path.GetTempPath(), "dranoren-device");
@@ -151,7 +152,7 @@ public static class Device
     {
         var safe = new string(name.Select(c => char.IsAsciiLetterOrDigit(c) || c is '-' or '_' ? c : '_').ToArray());
         Directory.CreateDirectory(DataDir);
-        lock (s_printers)
+        lock (s_fileLock)
         {
             var path = Path.Combine(DataDir, safe + extension);
             for (var n = 2; File.Exists(path); n++)
