@@ -33,12 +33,13 @@ public sealed class PlatformAlert
     }
 }
 
-/// <summary>A handler whose platform element is a plain object: it gives the element a MauiContext.</summary>
-sealed class HeadlessElementHandler : ElementHandler<IElement, object>
+/// <summary>
+/// A handler that gives the element a MauiContext; its platform element is the given object (the
+/// activity for a window, as MAUI's Android WindowHandler has it) or a plain object.
+/// </summary>
+sealed class HeadlessElementHandler(object? platformElement = null) : ElementHandler<IElement, object>(ElementMapper)
 {
-    public HeadlessElementHandler() : base(ElementMapper) { }
-
-    protected override object CreatePlatformElement() => new();
+    protected override object CreatePlatformElement() => platformElement ?? new object();
 }
 
 /// <summary>A view handler without a platform view, for the window's page (a Shell or a plain page).</summary>
@@ -68,4 +69,22 @@ sealed class WindowServices(IServiceProvider inner, Func<Page, AlertArguments, T
     public object GetRequiredKeyedService(Type serviceType, object? serviceKey) =>
         GetKeyedService(serviceType, serviceKey)
         ?? throw new InvalidOperationException($"No service for type '{serviceType}' with key '{serviceKey}'.");
+}
+
+/// <summary>Named font sizes ("Large", "Micro" …) in the sizes MAUI's Android platform gives them.</summary>
+sealed class FontNamedSizeService : IFontNamedSizeService
+{
+    public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+    {
+        NamedSize.Micro => 10,
+        NamedSize.Small => 14,
+        NamedSize.Medium => 17,
+        NamedSize.Large => 22,
+        NamedSize.Body => 16,
+        NamedSize.Caption => 12,
+        NamedSize.Header => 96,
+        NamedSize.Title => 24,
+        NamedSize.Subtitle => 16,
+        _ => 14,
+    };
 }

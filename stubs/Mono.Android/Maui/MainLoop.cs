@@ -15,6 +15,7 @@ public sealed class MainLoop : SynchronizationContext
     readonly BlockingCollection<(SendOrPostCallback Callback, object? State)> _queue = new();
     readonly Thread _thread;
     int _pending;
+    long _executed;
     long _lastActivity = Environment.TickCount64;
 
     public static MainLoop? Current { get; private set; }
@@ -51,6 +52,9 @@ public sealed class MainLoop : SynchronizationContext
     }
 
     public bool IsLoopThread => Thread.CurrentThread == _thread;
+
+    /// <summary>How many posted items have run; a change shows the app reacted to something.</summary>
+    public long Executed => Interlocked.Read(ref _executed);
 
     /// <summary>True when nothing is queued or running and nothing has run for <paramref name="quiet"/>.</summary>
     public bool IsIdle(TimeSpan quiet) =>
@@ -140,6 +144,7 @@ public sealed class MainLoop : SynchronizationContext
             finally
             {
                 Interlocked.Exchange(ref _lastActivity, Environment.TickCount64);
+                Interlocked.Increment(ref _executed);
                 Interlocked.Decrement(ref _pending);
             }
         }

@@ -32,7 +32,7 @@ public class MauiAppCompatActivity : Android.App.Activity
         var window = (Window)app.Application.CreateWindow(new ActivationState(context));
         _window = window;
 
-        var handler = new HeadlessElementHandler();
+        var handler = new HeadlessElementHandler(this);
         handler.SetMauiContext(context);
         window.Handler = handler;
 
@@ -42,6 +42,8 @@ public class MauiAppCompatActivity : Android.App.Activity
         {
             if (e.Element is Page page)
                 ShowPage(page, context);
+            else if (e.Element is View view)
+                ConnectOwnHandler(view, context);
         };
         ShowPage(window.Page, context);
 
@@ -76,6 +78,22 @@ public class MauiAppCompatActivity : Android.App.Activity
         // Android's Shell renderer builds the current ShellContent's page as soon as it is shown.
         if (page is Shell { CurrentItem.CurrentItem.CurrentItem: IShellContentController content })
             content.GetOrCreateContent();
+    }
+
+    /// <summary>
+    /// A view whose handler a library registered (not MAUI's own, which need a real screen) gets it
+    /// as soon as it is added, as Android would create it when the page is shown.
+    /// </summary>
+    static void ConnectOwnHandler(View view, IMauiContext context)
+    {
+        if (view.Handler != null)
+            return;
+        var type = context.Handlers.GetHandlerType(view.GetType());
+        if (type == null || type.Namespace?.StartsWith("Microsoft.Maui", StringComparison.Ordinal) != false)
+            return;
+        var handler = (IViewHandler)Activator.CreateInstance(type)!;
+        handler.SetMauiContext(context);
+        view.Handler = handler;
     }
 
     Task<bool> ShowAlertAsync(Page page, AlertArguments arguments)

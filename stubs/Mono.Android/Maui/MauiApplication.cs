@@ -26,6 +26,8 @@ public abstract class MauiApplication : Android.App.Application, IPlatformApplic
     public virtual void OnCreate()
     {
         IPlatformApplication.Current = this;
+        // XAML's named font sizes ask the platform through this dependency service.
+        Microsoft.Maui.Controls.DependencyService.Register<Microsoft.Maui.Controls.Internals.IFontNamedSizeService, FontNamedSizeService>();
 
         var mauiApp = CreateMauiApp();
         Services = mauiApp.Services;
