@@ -143,13 +143,36 @@ sealed class Screen
         return true;
     }
 
-    /// <summary>The line a touch on <paramref name="text"/> lands on: exact text first, then ignoring case, then a part of it.</summary>
+    /// <summary>
+    /// The line a touch on <paramref name="text"/> lands on: exact text first, then ignoring case,
+    /// then a part of it; among equal matches something touchable wins over a caption beside it.
+    /// </summary>
     public ScreenLine? Find(string text)
     {
         var lines = Touchable.ToList();
-        return lines.FirstOrDefault(l => l.Texts.Any(t => t == text))
-            ?? lines.FirstOrDefault(l => l.Texts.Any(t => string.Equals(t, text, StringComparison.OrdinalIgnoreCase)))
-            ?? lines.FirstOrDefault(l => l.Texts.Any(t => t.Contains(text, StringComparison.OrdinalIgnoreCase)));
+        var tiers = new Func<string, bool>[]
+        {
+            t => t == text,
+            t => string.Equals(t, text, StringComparison.OrdinalIgnoreCase),
+            t => t.Contains(text, StringComparison.OrdinalIgnoreCase),
+        };
+        foreach (var matches in tiers)
+        {
+            var found = lines.Where(l => l.Texts.Any(matches)).ToList();
+            if (found.Count > 0)
+                return found.FirstOrDefault(IsTouchable) ?? found[0];
+        }
+        return null;
+    }
+
+    static bool IsTouchable(ScreenLine line)
+    {
+        if (line.List != null || line.Element is Button or Entry or Switch or CheckBox)
+            return true;
+        for (Element? e = line.Element; e is View view && e is not ItemsView; e = e.Parent)
+            if (view.GestureRecognizers.Count > 0 || view.Behaviors.Count > 0)
+                return true;
+        return false;
     }
 
     public override string ToString()
