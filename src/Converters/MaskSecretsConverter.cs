@@ -30,7 +30,7 @@ public class MaskSecretsConverter : IValueConverter
 
     public object? ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture)
     {
-        // What the merchant types is taken as the new value.
-        return value;
+        // Only shown, never edited: a masked value cannot be turned back into the secret.
+        throw new NotImplementedException();
     }
 }

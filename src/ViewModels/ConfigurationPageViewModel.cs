@@ -28,11 +28,19 @@ public partial class ConfigurationPageViewModel : ViewModelValidatorBase
     [ObservableProperty]
     private string? _merchantName;
 
+    /// <summary>
+    /// Key and secret are typed or scanned anew; left empty, the stored ones stay in force. They
+    /// are not prefilled, so the stored ones are only ever shown masked.
+    /// </summary>
     [ObservableProperty]
     private string? _apiKey;
 
     [ObservableProperty]
     private string? _apiSecret;
+
+    public string? StoredApiKey { get; }
+
+    public string? StoredApiSecret { get; }
 
     public ConfigurationPageViewModel(AppConfiguration appConfiguration, INavigationService navigationService,
         IBarcodeScanResultService scanResultService, IDialogService dialogService)
@@ -48,8 +56,8 @@ public partial class ConfigurationPageViewModel : ViewModelValidatorBase
         ServerAddress = stored?.ServerAddress;
         DeviceName = stored?.DeviceName;
         MerchantName = stored?.MerchantName;
-        ApiKey = stored?.ApiKey;
-        ApiSecret = stored?.ApiSecret;
+        StoredApiKey = stored?.ApiKey;
+        StoredApiSecret = stored?.ApiSecret;
     }
 
     public override void OnAppearing()
@@ -73,13 +81,14 @@ public partial class ConfigurationPageViewModel : ViewModelValidatorBase
 
     private async Task ApplyScannedConfigurationAsync(string? barcode)
     {
-        AuthenticationConfigurationModel? model;
+        AuthenticationConfigurationModel model;
         try
         {
-            model = JsonSerializer.Deserialize<AuthenticationConfigurationModel>(barcode ?? string.Empty);
+            model = JsonSerializer.Deserialize<AuthenticationConfigurationModel>(barcode ?? string.Empty)
+                ?? throw new JsonException();
 
             // The same check as on saving, so a code that lacks a field is refused right away.
-            AuthenticationConfig.FromModel(model ?? throw new JsonException());
+            AuthenticationConfig.FromModel(model);
         }
         catch (Exception ex) when (ex is JsonException or ArgumentException)
         {
@@ -109,8 +118,8 @@ public partial class ConfigurationPageViewModel : ViewModelValidatorBase
                     ServerAddress = ServerAddress,
                     DeviceName = DeviceName,
                     MerchantName = MerchantName,
-                    ApiKey = ApiKey,
-                    ApiSecret = ApiSecret
+                    ApiKey = string.IsNullOrEmpty(ApiKey) ? StoredApiKey : ApiKey,
+                    ApiSecret = string.IsNullOrEmpty(ApiSecret) ? StoredApiSecret : ApiSecret
                 });
             }
             catch (ArgumentException)
