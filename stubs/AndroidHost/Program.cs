@@ -15,7 +15,7 @@ for (var i = 0; i + 1 < args.Length; i += 2)
     };
 }
 
-Console.WriteLine($"Gerät: {options.Profile}, NFC {options.Nfc}, Daten in {options.DataDir}");
+Console.WriteLine(options.Profile == "midaria" ? $"Gerät: midaria, Daten in {options.DataDir}" : $"Gerät: phone, NFC {options.Nfc}, Daten in {options.DataDir}");
 var device = AndroidHost.Device.Start(options);
 Console.Write(device.Screen());
 

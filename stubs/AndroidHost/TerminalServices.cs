@@ -112,7 +112,7 @@ sealed class TerminalServices
         Directory.CreateDirectory(_dataDir);
         var path = Path.Combine(_dataDir, $"midaria-print-{DateTime.Now:yyyyMMdd-HHmmss-fff}.pdf");
         File.WriteAllBytes(path, pdf);
-        _notice($"Terminal-Drucker: {path}");
+        _notice($"Gedruckt: {path}");
         message.ReplyTo?.Send(Message.Obtain(null, 1, 0, 0));
     }
 
