@@ -131,8 +131,14 @@ public sealed class Device
             throw new ArgumentException($"'{uid}' is no card UID in hex.", nameof(uid));
         return CommandExpectingReaction(() =>
         {
-            var read = _terminal != null ? _terminal.HoldCard(hex) : StandInDevice.HoldCard(Convert.FromHexString(hex));
-            Notice(read ? $"Karte {hex} an den Leser gehalten." : $"Karte {hex} an den Leser gehalten, aber niemand liest gerade.");
+            if (_terminal == null && !StandInDevice.NfcPresent)
+                Notice("Dieses Gerät hat kein NFC.");
+            else if (_terminal == null && !StandInDevice.NfcEnabled)
+                Notice("NFC ist ausgeschaltet; die Karte wird nicht gelesen.");
+            else if (_terminal != null ? _terminal.HoldCard(hex) : StandInDevice.HoldCard(Convert.FromHexString(hex)))
+                Notice($"Karte {hex} an den Leser gehalten.");
+            else
+                Notice($"Karte {hex} an den Leser gehalten, aber niemand liest gerade.");
         });
     }
 
