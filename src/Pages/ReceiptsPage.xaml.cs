@@ -267,11 +267,6 @@ public partial class ReceiptsPage : ContentPage
     {
         base.OnAppearing();
 
-        // Overlays start hidden each time the page appears, so none stays open from an earlier
-        // visit.
-        ReceiptOverlayView.IsVisible = false;
-        PrinterPickerView.IsVisible = false;
-
         // No refresh runs while the user is scrolling. Otherwise it starts without being awaited,
         // so the page is not held up.
         if (BindingContext is ReceiptsPageViewModel vm && !vm.IsUserScrolling)
@@ -283,9 +278,6 @@ public partial class ReceiptsPage : ContentPage
         // Leaving the screen closes all dialogs open through the dialog service.
         _dialogService.CloseAllDialogs();
         base.OnDisappearing();
-
-        ReceiptOverlayView.IsVisible = false;
-        PrinterPickerView.IsVisible = false;
     }
 
     private void CloseOverlay(object? sender, EventArgs e)

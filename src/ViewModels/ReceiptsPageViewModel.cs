@@ -168,7 +168,7 @@ public partial class ReceiptsPageViewModel : ViewModelBase
 
         await IsBusyForAsync(async t =>
         {
-            // Requests the page after the last one requested. After a refresh that loaded page 1,
+            // Requests the page after the last one loaded. After a refresh that loaded page 1,
             // this is 2.
             var receipts = await LoadReceiptsInternalAsync(_currentPage + 1, t);
 
@@ -198,9 +198,6 @@ public partial class ReceiptsPageViewModel : ViewModelBase
     {
         try
         {
-            // Set the current page.
-            _currentPage = page;
-
             var client = _paymentApiClientFactory.CreateClient();
 
             // StartDate is computed again for each page, so each page's window reaches 24 hours
@@ -213,6 +210,9 @@ public partial class ReceiptsPageViewModel : ViewModelBase
             };
             
             var result = await client.GetTransactionsAsync(request, ct);
+
+            // Set the current page only once it has arrived, so a failed page is asked for again.
+            _currentPage = page;
             
             // HasMoreItems and IsAtEndOfList are always set as opposites, both following
             // _hasNextPage.
