@@ -117,7 +117,7 @@ public class ViewModelRulesTests
         Assert.Equal(2, _dialogs.Errors.Count);
     }
 
-    [Fact(Skip = "Fault in src/ViewModels/ReceiptsPageViewModel.cs:202: _currentPage is set before the request, so a failed page 2 is skipped and the next scroll asks for page 3")]
+    [Fact]
     public async Task AFailedPageIsAskedForAgainOnTheNextScroll()
     {
         var down = true;
