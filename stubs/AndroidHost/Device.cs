@@ -3,6 +3,7 @@
 // printer, the terminal's services, storage in a data folder) and lets a person or a test look at
 // the screen and touch it, hold cards to it, show its camera a code and press its keys.
 
+using System.Globalization;
 using System.Xml.Linq;
 using Android.Content;
 using Android.Content.PM;
@@ -32,6 +33,7 @@ public sealed class Device
 {
     static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(300);
     static readonly TimeSpan SettleLimit = TimeSpan.FromSeconds(10);
+    static readonly TimeSpan TimerLimit = TimeSpan.FromSeconds(2);
     static Device? s_running;
     static int s_httpInFlight;
 
@@ -43,6 +45,7 @@ public sealed class Device
     Entry? _focused;
     bool _background;
     bool _quit;
+    long _timerBaseline;
 
     static Device() => System.Diagnostics.DiagnosticListener.AllListeners.Subscribe(new HttpWatcher());
 
@@ -65,6 +68,8 @@ public sealed class Device
         Essentials.Install(options, typeof(DranoRen.MainApplication).Assembly, Notice);
 
         _loop = MainLoop.Start();
+        // The merchant's device is set to German, so numbers, amounts and dates read as there.
+        _loop.Invoke(() => CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.GetCultureInfo("de-DE"));
         _loop.UnhandledException += ex =>
         {
             Console.Error.WriteLine($"Unhandled exception on the main thread: {ex}");
@@ -93,7 +98,8 @@ public sealed class Device
             device.Lifecycle("OnStart");
             device.Lifecycle("OnResume");
         });
-        device.Settle();
+        // The first screen is what shows once the main thread is quiet (a splash page stays up on a timer).
+        device.Settle(timers: false);
         return device;
     }
 
@@ -446,13 +452,26 @@ public sealed class Device
             Thread.Sleep(20);
     });
 
-    /// <summary>Waits until the main thread has been quiet for a moment and no web request is open.</summary>
-    void Settle()
+    /// <summary>
+    /// Waits until the main thread has been quiet for a moment and no web request is open; after a
+    /// command also until timers the app started meanwhile (short delays before it goes on) ran out.
+    /// </summary>
+    void Settle(bool timers = true)
     {
         var until = DateTime.UtcNow + SettleLimit;
         Thread.Sleep(30);
-        while (DateTime.UtcNow < until && !(_loop.IsIdle(Quiet) && Volatile.Read(ref s_httpInFlight) == 0))
+        bool Quieted() => _loop.IsIdle(Quiet) && Volatile.Read(ref s_httpInFlight) == 0;
+        while (DateTime.UtcNow < until && !Quieted())
             Thread.Sleep(20);
+        // A periodic timer started by the command never runs out, so the wait for timers is short.
+        var timersUntil = DateTime.UtcNow + TimerLimit;
+        while (timers && Timer.ActiveCount > _timerBaseline && DateTime.UtcNow < timersUntil)
+        {
+            Thread.Sleep(20);
+            while (DateTime.UtcNow < until && !Quieted())
+                Thread.Sleep(20);
+        }
+        _timerBaseline = Timer.ActiveCount;
     }
 
     void Lifecycle(string name, params object?[] args) =>

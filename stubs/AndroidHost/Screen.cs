@@ -125,7 +125,11 @@ sealed class Screen
         && Grid.GetRow(view) == 0 && Grid.GetRowSpan(view) >= grid.RowDefinitions.Count
         && Grid.GetColumn(view) == 0 && Grid.GetColumnSpan(view) >= Math.Max(1, grid.ColumnDefinitions.Count);
 
-    static string? Text(Label label) => label.FormattedText?.ToString() ?? label.Text;
+    // Icon fonts draw private-use characters, which a text screen cannot; they are named by code.
+    static string? Text(Label label) =>
+        (label.FormattedText?.ToString() ?? label.Text) is { } text
+            ? string.Concat(text.Select(c => c is >= '\uE000' and <= '\uF8FF' ? $"<icon {(int)c:x4}>" : c.ToString()))
+            : null;
 
     static void Add(List<ScreenLine> into, string text, VisualElement element, params string?[] names) =>
         into.Add(new ScreenLine(text, element,
