@@ -22,9 +22,6 @@ public class MauiAppCompatActivity : Android.App.Activity
         get { lock (_alerts) return _alerts.ToArray(); }
     }
 
-    /// <summary>Raised when an alert opens, so the device can show it.</summary>
-    public event Action<PlatformAlert>? AlertShown;
-
     protected virtual void OnCreate(Bundle? savedInstanceState)
     {
         var app = MauiApplication.Current;
@@ -101,7 +98,6 @@ public class MauiAppCompatActivity : Android.App.Activity
         var alert = new PlatformAlert(arguments, a => { lock (_alerts) _alerts.Remove(a); });
         lock (_alerts)
             _alerts.Add(alert);
-        AlertShown?.Invoke(alert);
         return arguments.Result.Task;
     }
 }
