@@ -57,7 +57,9 @@ public partial class BarcodeScannerPage : ContentPage
 
     // The handler exists only once the view is attached, so it must be called after that.
     var handler = cameraBarcodeReaderView.Handler as ZXing.Net.Maui.IBarcodeReaderHandler;
-    var providerFuture = AndroidX.Camera.Lifecycle.ProcessCameraProvider.GetInstance(handler.PlatformView.Context);
+    // Read now: by the time the listener runs the page may be gone and its handler disconnected.
+    var context = handler.PlatformView.Context;
+    var providerFuture = AndroidX.Camera.Lifecycle.ProcessCameraProvider.GetInstance(context);
     
     // Warten auf den Provider
     providerFuture.AddListener(new Java.Lang.Runnable(() => {
@@ -75,7 +77,7 @@ public partial class BarcodeScannerPage : ContentPage
             // The view's Context must be an ILifecycleOwner, or this cast throws on the main
             // thread.
             cameraProvider.BindToLifecycle(
-                (AndroidX.Lifecycle.ILifecycleOwner)handler.PlatformView.Context,
+                (AndroidX.Lifecycle.ILifecycleOwner)context,
                 cameraSelector,
                 preview
             );
@@ -83,14 +85,14 @@ public partial class BarcodeScannerPage : ContentPage
         else
         {
             cameraProvider.BindToLifecycle(
-                (AndroidX.Lifecycle.ILifecycleOwner)handler.PlatformView.Context,
+                (AndroidX.Lifecycle.ILifecycleOwner)context,
                 cameraSelector,
                 preview
             );
         }
 
 
-    }), AndroidX.Core.Content.ContextCompat.GetMainExecutor(handler.PlatformView.Context));
+    }), AndroidX.Core.Content.ContextCompat.GetMainExecutor(context));
 
     return null;
 }

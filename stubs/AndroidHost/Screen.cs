@@ -70,12 +70,26 @@ sealed class Screen
                 Add(into, "(Kamera" + (camera.IsDetecting ? ", sucht Codes)" : ")"), camera, "camera");
                 break;
             case ItemsView list:
+                WalkAttached((list as StructuredItemsView)?.Header, list, into);
                 WalkItems(list, into);
+                WalkAttached((list as StructuredItemsView)?.Footer, list, into);
                 return;
         }
 
         foreach (var child in ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>())
             Walk(child, into);
+    }
+
+    /// <summary>
+    /// A list's header, footer and empty view are its children on a phone, so they share its
+    /// binding context.
+    /// </summary>
+    void WalkAttached(object? part, ItemsView list, List<ScreenLine> into)
+    {
+        if (part is not View view)
+            return;
+        view.Parent ??= list;
+        Walk(view, into);
     }
 
     /// <summary>
@@ -89,11 +103,8 @@ sealed class Screen
         {
             if (list.EmptyView is string empty)
                 Add(into, empty, list);
-            else if (list.EmptyView is View emptyView)
-            {
-                emptyView.Parent ??= list;
-                Walk(emptyView, into);
-            }
+            else
+                WalkAttached(list.EmptyView, list, into);
             return;
         }
 
