@@ -115,18 +115,27 @@ public sealed class Device
     /// <summary>Types into the entry touched last, else the first one shown; the text replaces the entry's.</summary>
     public string Type(string text) => Command(() =>
     {
-        var entry = _focused is { IsVisible: true } focused && IsShown(focused)
-            ? focused
-            : CurrentScreen().Touchable.Select(l => l.Element).OfType<Entry>().FirstOrDefault();
-        if (entry == null)
-            Notice("Kein Eingabefeld auf dem Bildschirm.");
-        else if (!AndroidHost.Screen.IsEnabled(entry) || entry.IsReadOnly)
-            Notice("Das Eingabefeld ist gesperrt.");
-        else
+        // An alert is modal: typing does not reach the page below it.
+        if (_activity.OpenAlerts.LastOrDefault() is { } alert)
         {
-            _focused = entry;
-            entry.Text = text;
+            NoticeAlertOpen(alert);
+            return;
         }
+        _loop.Invoke(() =>
+        {
+            // The entry touched last keeps the focus only while the screen shows it (not once its page has gone).
+            var entries = CurrentScreen().Touchable.Select(l => l.Element).OfType<Entry>().ToList();
+            var entry = _focused != null && entries.Contains(_focused) ? _focused : entries.FirstOrDefault();
+            if (entry == null)
+                Notice("Kein Eingabefeld auf dem Bildschirm.");
+            else if (!AndroidHost.Screen.IsEnabled(entry) || entry.IsReadOnly)
+                Notice("Das Eingabefeld ist gesperrt.");
+            else
+            {
+                _focused = entry;
+                entry.Text = text;
+            }
+        });
     });
 
     /// <summary>Holds a card with this UID (hex) to the NFC reader, or the terminal's reader on midaria.</summary>
@@ -270,7 +279,7 @@ public sealed class Device
             if (text == alert.Accept || text == alert.Cancel)
                 _loop.Invoke(() => alert.Answer(text == alert.Accept));
             else
-                Notice($"Ein Hinweis ist offen; tippe {string.Join(" oder ", new[] { alert.Accept, alert.Cancel }.Where(b => b != null))}.");
+                NoticeAlertOpen(alert);
             return;
         }
 
@@ -288,6 +297,9 @@ public sealed class Device
         // A touch lasts as long as the finger is held (a long press), so wait for it to end.
         pending.GetAwaiter().GetResult();
     });
+
+    void NoticeAlertOpen(PlatformAlert alert) =>
+        Notice($"Ein Hinweis ist offen; tippe {string.Join(" oder ", new[] { alert.Accept, alert.Cancel }.Where(b => b != null))}.");
 
     Task TouchLine(ScreenLine line, bool longPress)
     {
