@@ -71,6 +71,32 @@ public class HomeAndConfigurationTests
         Assert.Contains("lung", stored);
     }
 
+    /// <summary>Issue 20: sign-in follows the address configured at that moment.</summary>
+    [Fact]
+    public async Task CorrectingTheServerAddressSignsInAtTheNewAddressWithoutARestart()
+    {
+        await using var session = await DeviceSession.StartAsync();
+        session.Device.Tap("Konfiguration");
+        session.Device.Tap("https://");
+        session.Device.Type("http://127.0.0.1:1");
+        session.Device.Tap("Gerätename");
+        session.Device.Type("Kasse 1");
+        session.Device.Tap("Händlername");
+        session.Device.Type("Stadtmarketing");
+        session.Device.Tap("API-Key");
+        session.Device.Type("kasse-zahlung");
+        session.Device.Tap("API-Secret");
+        session.Device.Type("geheim-zahlung");
+        session.Device.Tap("Speichern");
+        session.Device.WaitFor("Dienst nicht erreichbar");
+
+        session.Device.Tap("Konfiguration");
+        session.Device.Tap("https://");
+        session.Device.Type(session.ServerUrl);
+        session.Device.Tap("Speichern");
+        session.Device.WaitFor("[Bezahlen]");
+    }
+
     /// <summary>
     /// The camera's picture of the code: an 8-bit grey PGM, as the device stand-in reads it.
     /// </summary>

@@ -6,25 +6,26 @@ namespace DranoRen.Services.PaymentApiConnector
 {
     public class PaymentApiTokenProvider : ITokenProvider
     {
-        private readonly IPaymentApiUnauthenticatedClient _authApi;
+        private readonly IPaymentApiClientFactory _clientFactory;
         private readonly IPaymentApiOptions _options;
         private readonly IJwtParsingService _jwtParsingService;
         private readonly AppConfiguration _appConfiguration;
 
-        public PaymentApiTokenProvider(IPaymentApiUnauthenticatedClient authApi, IPaymentApiOptions options, IJwtParsingService jwtParsingService, AppConfiguration appConfiguration)
+        public PaymentApiTokenProvider(IPaymentApiClientFactory clientFactory, IPaymentApiOptions options, IJwtParsingService jwtParsingService, AppConfiguration appConfiguration)
         {
-            _authApi = authApi;
+            _clientFactory = clientFactory;
             _options = options;
             _jwtParsingService = jwtParsingService;
             _appConfiguration = appConfiguration;
         }
 
         /// <summary>
-        /// Each call signs in again; caching is left to the handler and token cache.
+        /// Each call signs in again, at the server address configured now; caching is left to the
+        /// handler and token cache.
         /// </summary>
         public async Task<string> GetTokenAsync(CancellationToken cancellationToken)
         {
-            var response = await _authApi.Authenticate(new AuthenticateRequest
+            var response = await _clientFactory.CreatePublicClient().Authenticate(new AuthenticateRequest
             {
                 Key = _options.ApiKey,
                 Secret = _options.Secret
