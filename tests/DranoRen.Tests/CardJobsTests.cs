@@ -17,15 +17,8 @@ public class CardJobsTests
     static async Task<DeviceSession> StartConfiguredAsync(string key, string secret, string profile = "phone", string nfc = "on")
     {
         var session = await DeviceSession.StartAsync(profile, nfc);
-        var device = session.Device;
-        device.Tap("Konfiguration");
-        foreach (var (field, value) in new[] { ("https://", session.ServerUrl), ("Gerätename", "Kasse"), ("Händlername", "Muster"), ("API-Key", key), ("API-Secret", secret) })
-        {
-            device.Tap(field);
-            device.Type(value);
-        }
-        device.Tap("Speichern");
-        device.WaitFor("[Karteninfo]", Patience);
+        session.Configure(key, secret);
+        session.Device.WaitFor("[Karteninfo]", Patience);
         return session;
     }
 

@@ -48,6 +48,19 @@ public sealed class DeviceSession : IAsyncDisposable
         return session;
     }
 
+    /// <summary>Fills in the Konfiguration page as a merchant does and saves it, at the session's server unless given another.</summary>
+    public void Configure(string key, string secret, string? serverUrl = null)
+    {
+        Device.Tap("Konfiguration");
+        foreach (var (field, text) in new[] { ("https://", serverUrl ?? ServerUrl), ("Gerätename", "Kasse 1"),
+                     ("Händlername", "Eiscafé Adria"), ("API-Key", key), ("API-Secret", secret) })
+        {
+            Device.Tap(field);
+            Device.Type(text);
+        }
+        Device.Tap("Speichern");
+    }
+
     /// <summary>Closes the app and starts it again on the same data, as a merchant restarting it.</summary>
     public Device Restart()
     {

@@ -36,7 +36,7 @@ public class DeviceStatusAndThemeTests
         var title = (string)theme["Maintenance"]!["Title"]!;
 
         await using var session = await DeviceSession.StartAsync("phone", "on", "--BlobPath", blob);
-        Configure(session, Credentials.Key, Credentials.Secret);
+        session.Configure(Credentials.Key, Credentials.Secret);
         session.Device.WaitFor(title);
         AssertThemeColours(primary);
 
@@ -50,7 +50,7 @@ public class DeviceStatusAndThemeTests
     public async Task DeviceBlockedOnTheServerShowsAsBlocked()
     {
         await using var session = await DeviceSession.StartAsync();
-        Configure(session, "kasse-gesperrt", "geheim-gesperrt");
+        session.Configure("kasse-gesperrt", "geheim-gesperrt");
 
         var screen = session.Device.WaitFor("Dieses Gerät wurde gesperrt");
         Assert.DoesNotContain("[Bezahlen]", screen);
@@ -63,7 +63,7 @@ public class DeviceStatusAndThemeTests
             return;
 
         await using var session = await DeviceSession.StartAsync("midaria");
-        Configure(session, Credentials.Key, Credentials.Secret);
+        session.Configure(Credentials.Key, Credentials.Secret);
         // The launcher entry changes only once the app is in the background.
         Assert.DoesNotContain("MainActivity_Valrorel", session.Device.Screen());
         Assert.Contains("Launcher: .MainActivity_Valrorel", session.Device.Sleep());
@@ -72,19 +72,6 @@ public class DeviceStatusAndThemeTests
         var splash = Assert.IsType<BrandedSplashPage>(Application.Current!.Windows[0].Page);
         var image = Assert.IsType<FileImageSource>(((BrandedSplashPageViewModel)splash.BindingContext).SplashImage);
         Assert.EndsWith("splash.png", image.File);
-    }
-
-    static void Configure(DeviceSession session, string key, string secret)
-    {
-        var device = session.Device;
-        device.Tap("Konfiguration");
-        foreach (var (field, text) in new[] { ("Serveradresse", session.ServerUrl), ("Gerätename", "Kasse 1"),
-                     ("Händlername", "Eiscafé Adria"), ("API-Key", key), ("API-Secret", secret) })
-        {
-            device.Tap(field);
-            device.Type(text);
-        }
-        device.Tap("Speichern");
     }
 
     static void AssertThemeColours(Color primary)

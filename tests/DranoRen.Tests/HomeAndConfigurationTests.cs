@@ -76,18 +76,7 @@ public class HomeAndConfigurationTests
     public async Task CorrectingTheServerAddressSignsInAtTheNewAddressWithoutARestart()
     {
         await using var session = await DeviceSession.StartAsync();
-        session.Device.Tap("Konfiguration");
-        session.Device.Tap("https://");
-        session.Device.Type("http://127.0.0.1:1");
-        session.Device.Tap("Gerätename");
-        session.Device.Type("Kasse 1");
-        session.Device.Tap("Händlername");
-        session.Device.Type("Stadtmarketing");
-        session.Device.Tap("API-Key");
-        session.Device.Type("kasse-zahlung");
-        session.Device.Tap("API-Secret");
-        session.Device.Type("geheim-zahlung");
-        session.Device.Tap("Speichern");
+        session.Configure("kasse-zahlung", "geheim-zahlung", "http://127.0.0.1:1");
         session.Device.WaitFor("Dienst nicht erreichbar");
 
         session.Device.Tap("Konfiguration");

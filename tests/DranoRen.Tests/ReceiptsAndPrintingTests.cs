@@ -18,14 +18,8 @@ public class ReceiptsAndPrintingTests
     static async Task<DeviceSession> StartOnReceiptsAsync(string key, string secret, string profile = "phone")
     {
         var session = await DeviceSession.StartAsync(profile);
+        session.Configure(key, secret);
         var device = session.Device;
-        device.Tap("Konfiguration");
-        foreach (var (field, value) in new[] { ("https://", session.ServerUrl), ("Gerätename", "Kasse"), ("Händlername", "Muster"), ("API-Key", key), ("API-Secret", secret) })
-        {
-            device.Tap(field);
-            device.Type(value);
-        }
-        device.Tap("Speichern");
         device.WaitFor("[Belege]", Patience);
         device.Tap("Belege");
         device.WaitFor("Zahlung", Patience);
