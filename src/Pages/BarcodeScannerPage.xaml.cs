@@ -16,10 +16,11 @@ public partial class BarcodeScannerPage : ContentPage
         BindingContext = _viewModel;
 
         // LIFECYCLE: Sofort bei Verlassen des Scanners die Kamera schließen
-        this.Unloaded += (sender, e) => {
+        this.Unloaded += async (sender, e) => {
             try {
-                // Any failure here is swallowed, so leaving the page never throws.
-                var preview = GetCameraPreview(cameraBarcodeReaderView).GetAwaiter().GetResult();
+                // Any failure here is swallowed, so leaving the page never throws. Awaited, as the
+                // permission request and the camera listener need the UI thread.
+                var preview = await GetCameraPreview(cameraBarcodeReaderView);
                 preview?.Close();
             } catch { }
         };
@@ -60,6 +61,8 @@ public partial class BarcodeScannerPage : ContentPage
     // Read now: by the time the listener runs the page may be gone and its handler disconnected.
     var context = handler.PlatformView.Context;
     var providerFuture = AndroidX.Camera.Lifecycle.ProcessCameraProvider.GetInstance(context);
+    // Completed by the listener with the camera it bound, which the caller then closes.
+    var cameraReady = new TaskCompletionSource<AndroidX.Camera.Core.Impl.ICameraInternal?>();
     
     // Warten auf den Provider
     providerFuture.AddListener(new Java.Lang.Runnable(() => {
@@ -76,25 +79,22 @@ public partial class BarcodeScannerPage : ContentPage
         {
             // The view's Context must be an ILifecycleOwner, or this cast throws on the main
             // thread.
-            cameraProvider.BindToLifecycle(
+            cameraReady.TrySetResult(cameraProvider.BindToLifecycle(
                 (AndroidX.Lifecycle.ILifecycleOwner)context,
                 cameraSelector,
                 preview
-            );
+            ) as AndroidX.Camera.Core.Impl.ICameraInternal);
         }
         else
         {
-            cameraProvider.BindToLifecycle(
-                (AndroidX.Lifecycle.ILifecycleOwner)context,
-                cameraSelector,
-                preview
-            );
+            // Without a back camera nothing is bound, so there is no camera to close.
+            cameraReady.TrySetResult(null);
         }
 
 
     }), AndroidX.Core.Content.ContextCompat.GetMainExecutor(context));
 
-    return null;
+    return await cameraReady.Task;
 }
 
 }

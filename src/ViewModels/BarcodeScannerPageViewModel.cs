@@ -39,9 +39,11 @@ namespace DranoRen.ViewModels
         public void ProcessBarcode(BarcodeResult? result)
         {
             // Work is queued on the main thread because the detection callback may arrive
-            // elsewhere; detection stops first so later frames cannot set a second result.
+            // elsewhere; detection stops first so later frames cannot set a second result, and a
+            // frame queued before it stopped is dropped.
             MainThreadInvoker.BeginInvoke(new Action(async () =>
             {
+                if (!IsDetectingBarcodes) return;
                 IsDetectingBarcodes = false;
                 if (result == null)
                 {

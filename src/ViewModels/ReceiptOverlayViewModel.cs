@@ -229,6 +229,12 @@ public partial class ReceiptOverlayViewModel : ViewModelBase
                 var client = _paymentApiClientFactory.CreateClient();
                 var response = await client.GetReceiptAsync(transactionNumber, t);
 
+                // Closed, or opened for another transaction, meanwhile: this receipt is not shown.
+                if (TransactionNumber != transactionNumber)
+                {
+                    return;
+                }
+
                 // Null or empty content leaves HasReceiptContent false, which keeps printing
                 // disabled.
                 ReceiptContent = response.Receipt;
@@ -253,8 +259,12 @@ public partial class ReceiptOverlayViewModel : ViewModelBase
                     transactionNumber);
 
                 // Load errors are only logged; the overlay stays open with printing disabled until
-                // the merchant confirms or cancels.
-                HasReceiptContent = false;
+                // the merchant confirms or cancels. A late error leaves another transaction's
+                // receipt printable.
+                if (TransactionNumber == transactionNumber)
+                {
+                    HasReceiptContent = false;
+                }
             }
         }, ct);
     }

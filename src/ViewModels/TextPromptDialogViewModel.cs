@@ -13,7 +13,8 @@ public partial class TextPromptDialogViewModel : ObservableObject
 {
     /// <summary>
     /// Non-null exactly while a prompt is open. ShowAsync uses it to reject a second prompt, and
-    /// Confirm or Cancel complete it and clear it.
+    /// Confirm or Cancel clear it and then complete it, so an awaiting caller resuming at once
+    /// may show the next prompt.
     /// </summary>
     private TaskCompletionSource<string?>? _completionSource;
 
@@ -85,8 +86,7 @@ public partial class TextPromptDialogViewModel : ObservableObject
         // The dialog is hidden before the awaiting caller resumes with the value.
         Reset();
         
-        _completionSource?.SetResult(value);
-        _completionSource = null;
+        Interlocked.Exchange(ref _completionSource, null)?.SetResult(value);
     }
 
     /// <summary>
@@ -99,8 +99,7 @@ public partial class TextPromptDialogViewModel : ObservableObject
         
         // Completes with null, the value ShowAsync documents for a canceled prompt. With no prompt
         // open, only Reset has an effect.
-        _completionSource?.SetResult(null);
-        _completionSource = null;
+        Interlocked.Exchange(ref _completionSource, null)?.SetResult(null);
     }
 
     /// <summary>

@@ -19,6 +19,8 @@ public abstract partial class ViewModelBase : ObservableObject
     /// </summary>
     private long _isBusyCounter;
 
+    private readonly object _isBusyLock = new();
+
     /// <summary>
     /// Holds a value indicating whether the view model is currently busy.
     /// </summary>
@@ -93,13 +95,17 @@ public abstract partial class ViewModelBase : ObservableObject
     /// </summary>
     private void UpdateIsBusyState()
     {
-        // IsBusy is derived here from the counter alone. It is set on whichever thread calls this
-        // method, which after an await need not be the caller's.
-        var isBusy = Interlocked.Read(ref _isBusyCounter) > 0;
-        
-        if (IsBusy != isBusy) // avoid redundant updates
+        // Under a lock, so a value read before another thread's update is never written after it.
+        lock (_isBusyLock)
         {
-            IsBusy = isBusy;
+            // IsBusy is derived here from the counter alone. It is set on whichever thread calls this
+            // method, which after an await need not be the caller's.
+            var isBusy = Interlocked.Read(ref _isBusyCounter) > 0;
+        
+            if (IsBusy != isBusy) // avoid redundant updates
+            {
+                IsBusy = isBusy;
+            }
         }
     }
 

@@ -18,6 +18,8 @@ public abstract partial class ViewModelValidatorBase : ObservableValidator
     /// </summary>
     private long _isBusyCounter;
 
+    private readonly object _isBusyLock = new();
+
     /// <summary>
     /// Holds a value indicating whether the view model is currently busy.
     /// </summary>
@@ -97,13 +99,17 @@ public abstract partial class ViewModelValidatorBase : ObservableValidator
     /// </summary>
     private void UpdateIsBusyState()
     {
-        // IsBusy follows the counter only. It is set on whichever thread runs this, which after an
-        // await may differ from the caller's.
-        var isBusy = Interlocked.Read(ref _isBusyCounter) > 0;
-        
-        if (IsBusy != isBusy) // avoid redundant updates
+        // Under a lock, so a value read before another thread's update is never written after it.
+        lock (_isBusyLock)
         {
-            IsBusy = isBusy;
+            // IsBusy follows the counter only. It is set on whichever thread runs this, which after an
+            // await may differ from the caller's.
+            var isBusy = Interlocked.Read(ref _isBusyCounter) > 0;
+        
+            if (IsBusy != isBusy) // avoid redundant updates
+            {
+                IsBusy = isBusy;
+            }
         }
     }
 

@@ -1,5 +1,10 @@
+using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
+using DranoRen.Platforms.Android.Services.PrintService;
+using DranoRen.Services.PrintService;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Xunit;
 
@@ -35,6 +40,18 @@ public class ReceiptsAndPrintingTests
     /// <summary>Where the device says the printout landed.</summary>
     static string Printout(string screen) => Regex.Matches(screen, @"Gedruckt: (\S+)").Last().Groups[1].Value;
 
+    /// <summary>The PDF that a print started on the main thread, outside a device command, writes.</summary>
+    static async Task<string> PrintedPdfAsync(DeviceSession session, Func<Task> print)
+    {
+        var before = Directory.GetFiles(session.DataDir, "*.pdf");
+        await Application.Current!.Dispatcher.DispatchAsync(print);
+        for (var until = DateTime.UtcNow + Patience; DateTime.UtcNow < until; session.Device.Wait(0.1))
+            if (Directory.GetFiles(session.DataDir, "*.pdf").Except(before).FirstOrDefault() is { } file
+                && File.ReadAllText(file, Encoding.Latin1) is var pdf && pdf.EndsWith("%%EOF\n"))
+                return pdf;
+        throw new TimeoutException("Nothing was printed.");
+    }
+
     [Fact]
     public async Task TheReceiptsListPagesThroughTheLastDayAndOpensAReceipt()
     {
@@ -53,8 +70,19 @@ public class ReceiptsAndPrintingTests
         screen = device.Tap(Line(screen, "6,40", "Zahlung"));
         screen = device.WaitFor("Betrag: 6,40 EUR", Patience);
         Assert.Contains("Gerät: Kasse 1", screen);
+        var number = Regex.Match(screen, @"Beleg-Nr\.: (\d+)").Groups[1].Value;
         screen = device.Tap("OK");
         Assert.DoesNotContain("Beleg-Nr.", screen);
+
+        // Closed before its receipt arrives, the overlay keeps none for the next transaction.
+        var overlay = AppShell.ReceiptOverlayViewModel;
+        await Application.Current!.Dispatcher.DispatchAsync(() =>
+        {
+            _ = overlay.ShowReceiptAsync(number, "Beleg", "");
+            overlay.CancelCommand.Execute(null);
+        });
+        for (var until = DateTime.UtcNow + Patience; overlay.IsBusy && DateTime.UtcNow < until; device.Wait(0.1)) { }
+        Assert.False(overlay.HasReceiptContent);
 
         screen = device.Tap(Line(screen, "80,00", "Zahlung"));
         Assert.Contains("Für diese Transaktion ist kein Beleg verfügbar.", screen);
@@ -73,6 +101,12 @@ public class ReceiptsAndPrintingTests
         var pdf = File.ReadAllText(Printout(screen), Encoding.Latin1);
         Assert.StartsWith("%PDF", pdf);
         Assert.Contains("Betrag: 6,40 EUR", pdf);
+
+        // A text longer than the 550pt page gets a page that holds all its lines.
+        var systemPrinter = IPlatformApplication.Current!.Services.GetRequiredService<AndroidSystemPrinter>();
+        pdf = await PrintedPdfAsync(session, () => systemPrinter.PrintAsync(string.Join("\n", Enumerable.Range(1, 40).Select(i => $"Zeile {i}"))));
+        Assert.Contains("(Zeile 40)", pdf);
+        Assert.DoesNotMatch(@" -[\d.]+ Td", pdf);
 
         // Not remembered, so the next print asks again.
         device.WaitFor($"[{PrintButton}]", Patience);
@@ -113,5 +147,14 @@ public class ReceiptsAndPrintingTests
         var screen = device.Tap(PrintButton);
         Assert.DoesNotContain("Drucker auswählen", screen);
         Assert.Contains("Betrag: 7,50 EUR", File.ReadAllText(Printout(screen), Encoding.Latin1));
+
+        // The 256px paper line is scaled onto the page, so a 50-character line (Courier: 0.6 of
+        // the text size a character) fits the page's width.
+        var printService = IPlatformApplication.Current!.Services.GetRequiredService<IPrintService>();
+        var pdf = await PrintedPdfAsync(session, () => printService.PrintAsync(new string('-', 50)));
+        var width = double.Parse(Regex.Match(pdf, @"MediaBox \[0 0 (\d+)").Groups[1].Value, CultureInfo.InvariantCulture);
+        var line = Regex.Match(pdf, @"/F1 ([\d.]+) Tf ([\d.]+) [\d.]+ Td \(-{50}\)");
+        Assert.InRange(double.Parse(line.Groups[2].Value, CultureInfo.InvariantCulture)
+            + 50 * 0.6 * double.Parse(line.Groups[1].Value, CultureInfo.InvariantCulture), 0, width);
     }
 }

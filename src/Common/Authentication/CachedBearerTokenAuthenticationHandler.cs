@@ -28,6 +28,8 @@ public class CachedBearerTokenAuthenticationHandler<TTokenProvider> : Delegating
         // Only one retry is made. A second 401 from the retry is returned to the caller as-is.
         if (response.StatusCode == HttpStatusCode.Unauthorized)
         {
+            // The refused response is released before the retry is sent.
+            response.Dispose();
             return await RefreshTokenAndRetryAsync(request, cancellationToken, token);
         }
 

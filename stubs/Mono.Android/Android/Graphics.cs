@@ -9,9 +9,15 @@ namespace Android.Graphics
     /// <summary>Records the text drawn on it, with the baseline's position in points from the top left.</summary>
     public sealed class Canvas : Java.Lang.Object
     {
+        float _scaleX = 1, _scaleY = 1;
+
         internal List<(string Text, float X, float Y, float Size)> Texts { get; } = new();
 
-        public void DrawText(string text, float x, float y, Paint paint) => Texts.Add((text, x, y, paint.TextSize));
+        /// <summary>Scales what is drawn from now on (the text size with the vertical factor).</summary>
+        public void Scale(float sx, float sy) => (_scaleX, _scaleY) = (_scaleX * sx, _scaleY * sy);
+
+        public void DrawText(string text, float x, float y, Paint paint) =>
+            Texts.Add((text, x * _scaleX, y * _scaleY, paint.TextSize * _scaleY));
     }
 
     public sealed class Paint : Java.Lang.Object

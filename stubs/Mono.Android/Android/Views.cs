@@ -31,6 +31,12 @@ namespace Android.Views
         // One-line texts stacked from the top need no measuring pass; Layout places them.
         public void Measure(int widthMeasureSpec, int heightMeasureSpec) { }
 
+        /// <summary>A size and its mode packed in one int, as Android passes them to Measure.</summary>
+        public static class MeasureSpec
+        {
+            public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => size | (int)mode;
+        }
+
         public void Layout(int l, int t, int r, int b)
         {
             Left = l;
@@ -44,6 +50,13 @@ namespace Android.Views
         internal virtual int ContentHeight => PaddingTop;
 
         public virtual void Draw(Canvas? canvas) { }
+    }
+
+    public enum MeasureSpecMode
+    {
+        Unspecified = 0,
+        Exactly = 1 << 30,
+        AtMost = int.MinValue,
     }
 
     /// <summary>The activity's window.</summary>

@@ -73,9 +73,11 @@ public class PrintRulesTests
         _picker.Answers.Enqueue(Choice(remember: true));
         var service = Service();
 
-        Assert.True(await service.PrintAsync("Beleg"));
+        // No activity is in the foreground here, so the system printer cannot print; chosen or
+        // remembered, that failure is reported.
+        Assert.False(await service.PrintAsync("Beleg"));
         var printed = _system.Lines.Count;
-        Assert.True(await service.PrintAsync("Beleg"));
+        Assert.False(await service.PrintAsync("Beleg"));
 
         Assert.Equal(1, _picker.Shown);
         Assert.True(_system.Lines.Count > printed);

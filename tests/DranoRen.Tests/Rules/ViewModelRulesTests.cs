@@ -73,6 +73,25 @@ public class ViewModelRulesTests
         Assert.False(vm.ShowAsync("Referenz", "", "OK").IsCompleted);
     }
 
+    [Fact]
+    public async Task ACallerMayAskAgainAsSoonAsItsPromptIsConfirmedOrCancelled()
+    {
+        var vm = new TextPromptDialogViewModel();
+        Task<Task<string?>> AskAgainWhenAnswered(Task<string?> prompt) =>
+            prompt.ContinueWith(_ => vm.ShowAsync("Referenz", "Bitte erneut", "OK"), TaskContinuationOptions.ExecuteSynchronously);
+
+        var again = AskAgainWhenAnswered(vm.ShowAsync("Referenz", "", "OK"));
+        vm.InputText = "R-17";
+        vm.ConfirmCommand.Execute(null);
+        var second = await again;
+        Assert.False(second.IsCompleted);
+
+        var third = AskAgainWhenAnswered(second);
+        vm.CancelCommand.Execute(null);
+        Assert.False((await third).IsCompleted);
+        Assert.True(vm.IsVisible);
+    }
+
     static PaginatedList<GetTransactionsResponse> Page(int number, bool hasNext) => new()
     {
         Items = [new GetTransactionsResponse { Number = $"N{number}", Currency = "EUR", Type = TransactionType.Payment, TransactionState = TransactionState.Success }],

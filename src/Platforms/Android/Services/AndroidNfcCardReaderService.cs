@@ -88,18 +88,19 @@ public class AndroidNfcCardReaderService : Java.Lang.Object, ICardReaderService,
     public void OnTagDiscovered(Tag? tag)
     {
         // A null stored task means the read was already stopped or completed, so a late tag
-        // callback is ignored.
-        if (tag == null || _cardDetectionTcs == null)
+        // callback is ignored. Read once, as a stop on another thread may clear the field.
+        var cardDetectionTcs = _cardDetectionTcs;
+        if (tag == null || cardDetectionTcs == null)
             return;
 
         try
         {
             var uid = GetTagUid(tag);
-            _cardDetectionTcs.TrySetResult(uid);
+            cardDetectionTcs.TrySetResult(uid);
         }
         catch (Exception ex)
         {
-            _cardDetectionTcs.TrySetException(ex);
+            cardDetectionTcs.TrySetException(ex);
         }
         finally
         {

@@ -42,6 +42,8 @@ public class MidariaCardReaderService : Java.Lang.Object, ICardReaderService, IS
     private HandlerThread? _returnChannelThread;
     private Messenger? _returnChannel;
     private Messenger? _messenger;
+    /// <summary>True from a successful BindService until Disconnect unbinds, connected or not.</summary>
+    private bool _isBound;
     private ResPinPad? _cardReaderResponse;
     private CancellationTokenRegistration _cancellationRegistration;
     private TaskCompletionSource<string>? _cardReadTcs;
@@ -113,6 +115,7 @@ public class MidariaCardReaderService : Java.Lang.Object, ICardReaderService, IS
             {
                 throw new InvalidOperationException("Failed to bind to MIDARIA card reader service");
             }
+            _isBound = true;
 
             // Wait for service connection
             var timeoutTask = Task.Delay(SERVICE_CONNECTION_TIMEOUT_MS);
@@ -138,7 +141,7 @@ public class MidariaCardReaderService : Java.Lang.Object, ICardReaderService, IS
     /// </summary>
     public void Disconnect()
     {
-        if (_messenger == null)
+        if (!_isBound)
             return;
 
         try
@@ -154,6 +157,7 @@ public class MidariaCardReaderService : Java.Lang.Object, ICardReaderService, IS
         finally
         {
             _messenger = null;
+            _isBound = false;
         }
     }
 
@@ -205,7 +209,8 @@ public class MidariaCardReaderService : Java.Lang.Object, ICardReaderService, IS
             throw new NfcNotEnabledException("MIDARIA card reader service is not connected");
 
         _isReading = true;
-        _cardReadTcs = new TaskCompletionSource<string>();
+        // Kept locally: an already cancelled token stops the read at once and clears the field.
+        var cardReadTcs = _cardReadTcs = new TaskCompletionSource<string>();
 
         // Register cancellation
         _cancellationRegistration = cancellationToken.Register(() =>
@@ -219,7 +224,7 @@ public class MidariaCardReaderService : Java.Lang.Object, ICardReaderService, IS
 
         // Completes with a UID from the polling loop, or is cancelled or faulted by stop,
         // cancellation or a polling error.
-        return await _cardReadTcs.Task;
+        return await cardReadTcs.Task;
     }
 
     /// <summary>

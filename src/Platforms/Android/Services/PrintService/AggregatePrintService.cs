@@ -64,8 +64,7 @@ public class AggregatePrintService : IPrintService
             if (storedType == PRINTER_TYPE_SYSTEM)
             {
                 _logger.LogDebug("Using remembered printer: system printer");
-                await _systemPrinter.PrintAsync(receiptText);
-                return true;
+                return await _systemPrinter.PrintAsync(receiptText);
             }
 
             if (storedType == PRINTER_TYPE_BLUETOOTH)
@@ -124,8 +123,7 @@ public class AggregatePrintService : IPrintService
                 null,
                 null);
 
-            await _systemPrinter.PrintAsync(receiptText);
-            return true;
+            return await _systemPrinter.PrintAsync(receiptText);
         }
 
         var device = selected.BluetoothDevice;

@@ -130,8 +130,10 @@ public class AndroidSystemPrinter
                     return;
                 }
 
-                // Fixed page size; the height is capped at 550pt (roughly 200mm at 72pt/inch).
-                var pageInfo = new PdfDocument.PageInfo.Builder(227, 550, 0).Create();
+                // Fixed width; the height is at least 550pt (roughly 200mm at 72pt/inch) and grows
+                // by a line's 16pt for each line, so every line of the text is on the page.
+                var height = Math.Max(550, TEXT_SIZE + 2 + (TEXT_SIZE + 4) * _content.Split('\n').Length);
+                var pageInfo = new PdfDocument.PageInfo.Builder(227, height, 0).Create();
 
                 var page = _pdfDocument.StartPage(pageInfo);
                 if (page == null)
@@ -192,9 +194,8 @@ public class AndroidSystemPrinter
             // CRLF is normalised so lines carry no trailing '\r'. A lone '\r' is not treated as a
             // line break.
             var lines = _content.Replace("\r\n", "\n").Split('\n');
-            // The first baseline is at 14pt and each following line is 16pt lower (14 + 16n). On
-            // the 550pt page the last visible baseline is n = 33 at 542pt, so lines from the 35th
-            // on fall off the page.
+            // The first baseline is at 14pt and each following line is 16pt lower (14 + 16n); the
+            // page is made high enough for all of them.
             var y = TEXT_SIZE + 2;
             foreach (var line in lines)
             {

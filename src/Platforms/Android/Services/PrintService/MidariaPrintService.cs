@@ -29,6 +29,7 @@ public class MidariaPrintService : Java.Lang.Object, IPrintService, IServiceConn
     private HandlerThread? _returnChannelThread;
     private Messenger? _returnChannel;
     private Messenger? _messenger;
+    private bool _isBound;
 
     /// <summary>
     /// Binding is asynchronous, so this stays false right after construction until
@@ -45,7 +46,7 @@ public class MidariaPrintService : Java.Lang.Object, IPrintService, IServiceConn
         _returnChannelThread.Start();
         _returnChannel = new Messenger(new Handler(_returnChannelThread.Looper, this));
 
-        Bind();
+        _isBound = Bind();
     }
 
     public Task<bool> IsAvailableAsync() => Task.FromResult(IsConnected);
@@ -125,10 +126,12 @@ public class MidariaPrintService : Java.Lang.Object, IPrintService, IServiceConn
 
     private void Unbind()
     {
-        if (!IsConnected) return;
+        // Bound even while not (or no longer) connected, so that binding is released too.
+        if (!_isBound) return;
         // The messenger is cleared before unbinding so that IsConnected reads false from then on.
         try { _messenger?.Dispose(); } finally { _messenger = null; }
         global::Android.App.Application.Context!.UnbindService(this);
+        _isBound = false;
     }
 
     private Intent GetServiceIntent()
@@ -141,8 +144,10 @@ public class MidariaPrintService : Java.Lang.Object, IPrintService, IServiceConn
     private byte[] CreatePdf(string receiptText)
     {
         var page = CreatePageLayout(receiptText);
-        // The view is laid out at the 256px paper width before being drawn onto the PDF page.
-        page.Measure(PAPER_WIDTH_PX, 1024);
+        // The view is laid out at the 256px paper width before being drawn onto the PDF page;
+        // exact measure specs make the lines wrap at that width.
+        page.Measure(global::Android.Views.View.MeasureSpec.MakeMeasureSpec(PAPER_WIDTH_PX, MeasureSpecMode.Exactly),
+            global::Android.Views.View.MeasureSpec.MakeMeasureSpec(1024, MeasureSpecMode.Exactly));
         page.Layout(0, 0, PAPER_WIDTH_PX, 1024);
 
         // The page is 2244 mils wide and 8976 mils tall, four times the width. Everything goes on
@@ -157,6 +162,9 @@ public class MidariaPrintService : Java.Lang.Object, IPrintService, IServiceConn
         try
         {
             var pdfPage = doc.StartPage(1);
+            // The 256px view is scaled down to the page's width in points (72 per inch).
+            var scale = PAPER_WIDTH_MILS * 72f / 1000 / PAPER_WIDTH_PX;
+            pdfPage.Canvas.Scale(scale, scale);
             page.Draw(pdfPage.Canvas);
             doc.FinishPage(pdfPage);
 
