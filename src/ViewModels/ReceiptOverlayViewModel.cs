@@ -163,10 +163,10 @@ public partial class ReceiptOverlayViewModel : ViewModelBase
         // Reset runs before SetResult so the overlay is hidden and its state cleared before the
         // awaiting caller resumes.
         Reset();
-        _completionSource?.SetResult(true);
-        // Cleared so a second Confirm or Cancel is skipped by the null check instead of completing
-        // the same source twice, which would throw.
-        _completionSource = null;
+        // Cleared before completing, so a second Confirm or Cancel is skipped by the null check
+        // instead of completing the same source twice, which would throw, and a caller that opens
+        // the overlay again at once keeps its new source.
+        Interlocked.Exchange(ref _completionSource, null)?.SetResult(true);
     }
 
     /// <summary>
@@ -176,8 +176,7 @@ public partial class ReceiptOverlayViewModel : ViewModelBase
     private void Cancel()
     {
         Reset();
-        _completionSource?.SetResult(false);
-        _completionSource = null;
+        Interlocked.Exchange(ref _completionSource, null)?.SetResult(false);
     }
 
     /// <summary>
