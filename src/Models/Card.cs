@@ -83,19 +83,19 @@ namespace DranoRen.Models
         /// </summary>
         private decimal MaxPossibleChargeAmount(decimal amount)
         {
-            decimal temp = amount;
+            decimal maxAmount = amount;
 
             if (Edition.MaxCardLimit.HasValue)
             {
-                temp = Math.Min(temp, Edition.MaxCardLimit.Value - CurrentBalance);
+                maxAmount = Math.Min(maxAmount, Edition.MaxCardLimit.Value - CurrentBalance);
             }
 
             if (Edition.MonthlyTopupRemaining.HasValue)
             {
-                temp = Math.Min(temp, Edition.MonthlyTopupRemaining.Value);
+                maxAmount = Math.Min(maxAmount, Edition.MonthlyTopupRemaining.Value);
             }
 
-            return temp;
+            return maxAmount;
         }
 
         public bool CanCharge(decimal amount)

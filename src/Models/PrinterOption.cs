@@ -18,9 +18,9 @@ namespace DranoRen.Models
         public string DisplayInfo => string.IsNullOrEmpty(Subtitle) ? Name : $"{Name} ({Subtitle})";
 
         // The colour box tells the kinds of printer apart.
-        public Color BrushNameFilterbackLight => Type == PrinterType.Bluetooth ? Color.FromArgb("#1976D2") : Color.FromArgb("#757575");
+        public Color TypeColorLight => Type == PrinterType.Bluetooth ? Color.FromArgb("#1976D2") : Color.FromArgb("#757575");
 
-        public Color BrushNameFilterbackDark => Type == PrinterType.Bluetooth ? Color.FromArgb("#64B5F6") : Color.FromArgb("#BDBDBD");
+        public Color TypeColorDark => Type == PrinterType.Bluetooth ? Color.FromArgb("#64B5F6") : Color.FromArgb("#BDBDBD");
 
         /// <summary>
         /// A Bluetooth option whose device is not known yet is still being looked for.

@@ -20,8 +20,8 @@ public partial class BarcodeScannerPage : ContentPage
             try {
                 // Any failure here is swallowed, so leaving the page never throws. Awaited, as the
                 // permission request and the camera listener need the UI thread.
-                var preview = await GetCameraPreview(cameraBarcodeReaderView);
-                preview?.Close();
+                var camera = await BindBackCameraAsync(cameraBarcodeReaderView);
+                camera?.Close();
             } catch { }
         };
         
@@ -51,7 +51,7 @@ public partial class BarcodeScannerPage : ContentPage
         base.OnDisappearing();
         _viewModel.OnDisappearing();
     }
-    private async Task<AndroidX.Camera.Core.Impl.ICameraInternal> GetCameraPreview(ZXing.Net.Maui.Controls.CameraBarcodeReaderView cameraBarcodeReaderView)
+    private async Task<AndroidX.Camera.Core.Impl.ICameraInternal> BindBackCameraAsync(ZXing.Net.Maui.Controls.CameraBarcodeReaderView cameraBarcodeReaderView)
 {
     var status = await Microsoft.Maui.ApplicationModel.Permissions.RequestAsync<Microsoft.Maui.ApplicationModel.Permissions.Camera>();
     if (status != Microsoft.Maui.ApplicationModel.PermissionStatus.Granted) return null;

@@ -302,8 +302,8 @@ public partial class ReceiptsPage : ContentPage
         {
             // The error is logged only if a diagnostics service is registered. The log call is not
             // awaited.
-            if (Application.Current?.Handler?.MauiContext?.Services.GetService<IDiagnosticsService>() is { } d)
-                _ = d.LogExceptionAsync(ex, "Open Receipt URL failed", showToUser: true);
+            if (Application.Current?.Handler?.MauiContext?.Services.GetService<IDiagnosticsService>() is { } diagnostics)
+                _ = diagnostics.LogExceptionAsync(ex, "Open Receipt URL failed", showToUser: true);
         }
     }
 

@@ -256,9 +256,9 @@ public partial class PrinterPickerViewModel : ViewModelBase
 
         for (int i = 0; i < newOptions.Count; i++)
         {
-            var pairedOption = Options[i];
+            var existingOption = Options[i];
             var newOption = newOptions[i];
-            if (pairedOption.Type != newOption.Type || !string.Equals(pairedOption.Subtitle, newOption.Subtitle))
+            if (existingOption.Type != newOption.Type || !string.Equals(existingOption.Subtitle, newOption.Subtitle))
             {
                 return true;
             }
