@@ -53,8 +53,7 @@ namespace DranoRen.ViewModels
                 }
                 else
                 {
-                    string barcode = result.Value;
-                    _scanResultService.SetResult(BarcodeScanResult.Success, null, barcode);
+                    _scanResultService.SetResult(BarcodeScanResult.Success, null, result.Value);
                 }
                 // Navigation runs only after the result is stored, so the calling page can read it
                 // on return.

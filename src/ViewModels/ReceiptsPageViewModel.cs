@@ -222,7 +222,7 @@ public partial class ReceiptsPageViewModel : ViewModelBase
 
             // IsSuccess is true only for TransactionState.Success. ShowReceiptDetailsAsync opens a
             // receipt only for those.
-            var receipts = result.Items
+            return result.Items
                 .Select(transaction => new ReceiptItemViewModel()
                 {
                     Type = GetTransactionTypeDisplayName(transaction.Type),
@@ -237,8 +237,6 @@ public partial class ReceiptsPageViewModel : ViewModelBase
                     }
                 })
                 .ToList();
-
-            return receipts;
         }
         catch (Exception)
         {

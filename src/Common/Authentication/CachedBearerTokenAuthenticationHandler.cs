@@ -92,8 +92,7 @@ public class CachedBearerTokenAuthenticationHandler<TTokenProvider> : Delegating
         var newToken = await GetTokenAsync(cancellationToken);
         // The same request message is sent a second time with the new header.
         request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", newToken);
-        var response = await base.SendAsync(request, cancellationToken);
-        return response;
+        return await base.SendAsync(request, cancellationToken);
     }
 
     /// <summary>
