@@ -45,7 +45,7 @@ public static class MauiProgram
         builder.Services.AddHttpClient();
 
         // Register HttpClient for Azure Blob Storage access
-        builder.Services.AddHttpClient("AzureBlob", client =>
+        builder.Services.AddHttpClient(HttpClientConstants.AzureBlob, client =>
         {
             // BaseAddress ends with a slash so that relative blob paths are appended to it rather
             // than replacing its last segment.

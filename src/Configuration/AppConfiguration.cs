@@ -33,7 +33,7 @@ public class AppConfiguration : PaymentApiConnector.IPaymentApiOptions
 
     public bool HasAuthenticationConfiguration => Authentication != null;
 
-    public virtual string ClientId => !IsMidariaBuild ? "app.merchant-client.example" : ServerProvided.ClientId;
+    public virtual string ClientId => !IsMidariaBuild ? BuildTimeConstants.ClientId : ServerProvided.ClientId;
 
     public static bool IsMidariaBuild
     {

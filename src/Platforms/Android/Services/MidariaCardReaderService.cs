@@ -268,7 +268,7 @@ public class MidariaCardReaderService : Java.Lang.Object, ICardReaderService, IS
                 {
                     ReadData = new ReqCrdReadData
                     {
-                        CrdTypes = byte.MaxValue, // All card types
+                        CrdTypes = (int)ECardTypes.TypAllCrd, // All card types
                         Timeout = 1 // 1 second polling interval
                     }
                 };
