@@ -8,7 +8,7 @@ public interface IImageCacheService
     /// <summary>
     /// Gets a cached image by key, or returns null if not cached.
     /// </summary>
-    /// <param name="imageKey">The key to identify the image (e.g., "payment", "deposit", "splash").</param>
+    /// <param name="imageKey">The key to identify the image (e.g., "app_bar", "nfc_card", "splash").</param>
     /// <returns>The cached image source, or null if not available.</returns>
     ImageSource? GetCachedImage(string imageKey);
 

@@ -27,7 +27,7 @@ public interface IThemeService
     void UpdateTheme();
 
     /// <summary>
-    /// Presumably applies the theme even when nothing has changed.
+    /// Fetches the theme now, without waiting until an update is due.
     /// </summary>
     void ForceUpdateTheme();
 }

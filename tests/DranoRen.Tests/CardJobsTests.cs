@@ -5,7 +5,7 @@ using Xunit;
 namespace DranoRen.Tests;
 
 /// <summary>
-/// Reading cards, card information, charge and payment (issues 10 and 11), driven on the device
+/// Reading cards, card information, charge and payment, driven on the device
 /// stand-in against the server stand-in's seed: card 2F74… has 50,00 € of a 150,00 € limit,
 /// 141B… 20,00 €, 1189… 140,00 €; 04C0FFEE000001 is an authorization card.
 /// </summary>

@@ -3,7 +3,7 @@ using Xunit;
 namespace DranoRen.Tests;
 
 /// <summary>
-/// Issues 8 and 9: the home screen offers what the stored configuration and the server's
+/// The home screen offers what the stored configuration and the server's
 /// permissions allow; the device is configured by typing or by scanning a QR code.
 /// </summary>
 public class HomeAndConfigurationTests
@@ -71,7 +71,7 @@ public class HomeAndConfigurationTests
         Assert.Contains("lung", stored);
     }
 
-    /// <summary>Issue 20: sign-in follows the address configured at that moment.</summary>
+    /// <summary>Sign-in follows the address configured at that moment.</summary>
     [Fact]
     public async Task CorrectingTheServerAddressSignsInAtTheNewAddressWithoutARestart()
     {

@@ -11,7 +11,7 @@ using Xunit;
 namespace DranoRen.Tests;
 
 /// <summary>
-/// Receipts and printing (issue 12), on the device stand-in against the server stand-in's seed:
+/// Receipts and printing, on the device stand-in against the server stand-in's seed:
 /// the tenant of "kasse-voll" has 29 transactions in the last day (the newest 6,40 €, one failed
 /// payment of 80,00 €), the terminal's tenant two (7,50 € and 12,00 €).
 /// </summary>

@@ -7,7 +7,7 @@ namespace DranoRen.Platforms.Android.Services.PrintService;
 /// </summary>
 public static class EscPosEncoder
 {
-    // Code page 858 is 437's Western European successor with the euro sign; ESC/POS printers
+    // Code page 858 is the Western European code page 850 with the euro sign; ESC/POS printers
     // select it as table 19.
     private const int CODE_PAGE = 858;
     private const byte CODE_TABLE_PC858 = 19;
