@@ -130,9 +130,12 @@ public class AndroidSystemPrinter
                     return;
                 }
 
+                // CRLF is normalised so lines carry no trailing '\r'. A lone '\r' is not treated as a
+                // line break.
+                var lines = _content.Replace("\r\n", "\n").Split('\n');
                 // Fixed width; the height is at least 550pt (roughly 200mm at 72pt/inch) and grows
                 // by a line's 16pt for each line, so every line of the text is on the page.
-                var height = Math.Max(550, TEXT_SIZE + 2 + (TEXT_SIZE + 4) * _content.Split('\n').Length);
+                var height = Math.Max(550, TEXT_SIZE + 2 + (TEXT_SIZE + 4) * lines.Length);
                 var pageInfo = new PdfDocument.PageInfo.Builder(227, height, 0).Create();
 
                 var page = _pdfDocument.StartPage(pageInfo);
@@ -149,7 +152,7 @@ public class AndroidSystemPrinter
                     return;
                 }
 
-                DrawContent(canvas);
+                DrawContent(canvas, lines);
                 _pdfDocument.FinishPage(page);
 
                 // Cancellation is checked only after the page has been drawn.
@@ -181,7 +184,7 @@ public class AndroidSystemPrinter
             }
         }
 
-        private void DrawContent(Canvas canvas)
+        private void DrawContent(Canvas canvas, string[] lines)
         {
             using var paint = new global::Android.Graphics.Paint
             {
@@ -191,9 +194,6 @@ public class AndroidSystemPrinter
             };
             paint.SetTypeface(Typeface.Monospace);
 
-            // CRLF is normalised so lines carry no trailing '\r'. A lone '\r' is not treated as a
-            // line break.
-            var lines = _content.Replace("\r\n", "\n").Split('\n');
             // The first baseline is at 14pt and each following line is 16pt lower (14 + 16n); the
             // page is made high enough for all of them.
             var y = TEXT_SIZE + 2;
